@@ -1,0 +1,29 @@
+namespace PriroTra {
+
+    /// <summary>
+    /// An <see cref="MessagePopupForm"/> is a <see cref="PopupForm"/> tailored to show information messages.
+    /// </summary>
+    partial class MessagePopupForm
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing"><see langword="true"/> if managed resources should be disposed; otherwise, <see langword="false"/>.</param>
+        protected override void Dispose (bool disposing) {
+            if (disposing && (components != null))
+                components.Dispose ();
+
+            base.Dispose (disposing);
+        }
+
+        private void InitializeComponent ()
+        {
+            components = new System.ComponentModel.Container ();
+
+            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            Text = "MessagePopupForm";
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TeoSchool.UIControls.OurMinistry
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class TotalMeetSchedule
+    {
+    }
+}
