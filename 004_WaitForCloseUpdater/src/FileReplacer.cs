@@ -40,14 +40,15 @@ namespace WaitForCloseUpdater
             {
                 string fileName = Path.GetFileName(filePath);
 
-                // Newtonsoft.Json.dll is not replaced here; it has to be updated by user.
-                if (fileName.ToUpperInvariant() == "NEWTONSOFT.JSON.DLL")
+                // Remove "New"
+                string fileNameForReplacing = fileName.Substring("New".Length);
+
+                // Newtonsoft.Json.dll (itself matching "New*") is not replaced here and its staged copy stays;
+                // it has to be updated by user.
+                if (fileName.ToUpperInvariant() == "NEWTONSOFT.JSON.DLL" || fileNameForReplacing.ToUpperInvariant() == "NEWTONSOFT.JSON.DLL")
                 {
                     continue;
                 }
-
-                // Remove "New"
-                string fileNameForReplacing = fileName.Substring("New".Length);
 
                 ReplaceWithNew(fileNameForReplacing);
             }
