@@ -1,4 +1,8 @@
+using System;
+using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Reflection;
 
 namespace PriroTra {
     /// <summary>
@@ -69,6 +73,18 @@ namespace PriroTra {
         /// </summary>
         private int popupFormOpacity = 70;
         private static PopupSettings @default;
+
+        /// <summary>
+        /// The file in the user's application-data folder holding one "Name=value" line per property.
+        /// </summary>
+        private static string FileName => Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData), "PriroTra", "PopupSettings.txt");
+
+        /// <summary>
+        /// Creates a new instance of the <see cref="PopupSettings"/> class holding the saved user settings.
+        /// </summary>
+        public PopupSettings () {
+            Reload ();
+        }
 
         /// <summary>
         /// Gets or sets the value indicating the number of miliseconds after that the popup will be closed.
@@ -159,12 +175,29 @@ namespace PriroTra {
         /// Save user settings.
         /// </summary>
         public void Save () {
+            Directory.CreateDirectory (Path.GetDirectoryName (FileName));
+
+            using (StreamWriter writer = new StreamWriter (FileName)) {
+                foreach (PropertyInfo property in GetType ().GetProperties (BindingFlags.Public | BindingFlags.Instance)) {
+                    writer.WriteLine (property.Name + "=" + TypeDescriptor.GetConverter (property.PropertyType).ConvertToInvariantString (property.GetValue (this)));
+                }
+            }
         }
 
         /// <summary>
         /// Reload user settings from storage.
         /// </summary>
         public void Reload () {
+            if (!File.Exists (FileName)) {
+                return;
+            }
+
+            foreach (string line in File.ReadAllLines (FileName)) {
+                string[] pair = line.Split (new[] { '=' }, 2);
+                PropertyInfo property = GetType ().GetProperty (pair[0], BindingFlags.Public | BindingFlags.Instance);
+
+                property?.SetValue (this, TypeDescriptor.GetConverter (property.PropertyType).ConvertFromInvariantString (pair[1]));
+            }
         }
 
     }

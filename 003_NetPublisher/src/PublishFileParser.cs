@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
+using MelnoDex.Common;
 
 namespace NetPublisher
 {
@@ -142,13 +143,16 @@ namespace NetPublisher
 			if (string.IsNullOrWhiteSpace(line)) return;
 			// Only the last @SolutionPath line wins, and it applies to all file lines because
 			// those are parsed later in Parse.
-			if (line.StartsWith(SolutionPathPrefix, StringComparison.InvariantCultureIgnoreCase)) SolutionFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, line.Substring(SolutionPathPrefix.Length));
+			if (line.StartsWith(SolutionPathPrefix, StringComparison.InvariantCultureIgnoreCase)) SolutionFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, line.Substring(SolutionPathPrefix.Length)));
 			else if (line.StartsWith(FtpServerPrefix, StringComparison.InvariantCultureIgnoreCase)) FtpServers.Add(new FtpConnectionString(line));
 			else _lines.Add(line);
 		}
 
 		public void Parse(bool quick, int ftpServerIndex)
 		{
+			DoQuickScan = quick;
+			_files.Clear();
+			_ignoreFiles.Clear();
 			foreach (string line in _lines)
 			{
 				try
@@ -215,12 +219,11 @@ namespace NetPublisher
 
 		private void AddFilePattern(string line)
 		{
-			// Patterns search subfolders unless the line starts with "!"; that "!" is not trimmed
-			// from the path.
+			// Patterns search subfolders unless the line starts with "!".
 			bool recursive = line.StartsWith("@") || !line.StartsWith("!");
 			bool ignore = line.StartsWith("^");
 
-			string filePath = Path.Combine(SolutionFolder, line.TrimStart('@', '^'));
+			string filePath = Path.Combine(SolutionFolder, line.TrimStart('@', '^', '!'));
 			string dir = Path.GetDirectoryName(filePath);
 			if (dir == null) throw new InvalidOperationException("The directory is invalid - " + line);
 
