@@ -114,7 +114,7 @@ namespace MelnoDex
             return child;
         }
 
-        public static void UpdateStackPanelItems(StackPanel panel, IEnumerable<ICreateButtonFromObject> data)
+        public static void UpdateStackPanelItems(this StackPanel panel, IEnumerable<ICreateButtonFromObject> data)
         {
             if (panel == null) throw new System.ArgumentNullException(nameof(panel));
             // The panel is always cleared, so null or empty data leaves it empty. A null from

@@ -6,7 +6,7 @@ namespace MelnoDex
     {
         public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        public static DateTime FindNearestMonday(DateTime date)
+        public static DateTime FindNearestMonday(this DateTime date)
         {
             return FindNearestDayOfWeek(date, DayOfWeek.Monday);
         }

@@ -106,7 +106,7 @@ namespace MelnoDex
             return first;
         }
 
-        public static List<T> GetFirstListNotEmpty<T>(List<T> first, params List<T>[] values)
+        public static List<T> GetFirstListNotEmpty<T>(this List<T> first, params List<T>[] values)
         {
             if (first != null && first.Count > 0)
             {
@@ -169,7 +169,7 @@ namespace MelnoDex
             return htmlMatch.Groups[1].Value;
         }
 
-        public static string GetInnerHtmlText(string html)
+        public static string GetInnerHtmlText(this string html)
         {
             if (string.IsNullOrWhiteSpace(html))
             {
@@ -180,7 +180,7 @@ namespace MelnoDex
             return HtmlStripeRegex.Matches(html).Cast<Match>().Aggregate(string.Empty, (s, c) => s + c.Groups[1].Value).Trim();
         }
 
-        public static string RemoveHtmlTagsText(string html)
+        public static string RemoveHtmlTagsText(this string html)
         {
             if (string.IsNullOrWhiteSpace(html))
             {
@@ -248,7 +248,7 @@ namespace MelnoDex
             return readable.ToString("0.### ") + suffix;
         }
 
-        public static bool IsEmail(string email)
+        public static bool IsEmail(this string email)
         {
             // The pattern is not anchored, so any text that contains an address somewhere in it is
             // accepted.
@@ -272,7 +272,7 @@ namespace MelnoDex
         /// Output can be one character longer than maxLength: "abcdef" with 4 gives "abc..". Text
         /// shorter than maxLength is returned as is.
         /// </summary>
-        public static string TruncateText(string text, int maxLength)
+        public static string TruncateText(this string text, int maxLength)
         {
             if (string.IsNullOrWhiteSpace(text))
             {

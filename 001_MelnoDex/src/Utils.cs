@@ -135,7 +135,7 @@ namespace MelnoDex
 			return (w.ShowDialog() == true) ? w.ResponseBox.Text : null;
         }
 
-        public static void UpdateProperty(object item, string propertyName, object value)
+        public static void UpdateProperty(this object item, string propertyName, object value)
         {
             if (item == null)
             {
@@ -158,7 +158,7 @@ namespace MelnoDex
         /// Follows a dotted path such as "A.B.C". The result is null when any step is null or names
         /// a property that does not exist.
         /// </summary>
-        public static object GetPropertyValue(object item, string propertyName)
+        public static object GetPropertyValue(this object item, string propertyName)
         {
             if (item == null)
             {

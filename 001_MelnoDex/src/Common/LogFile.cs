@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 
-namespace NetPublisher
+namespace MelnoDex.Common
 {
 	/// <summary>
 	/// Writes messages to a file, the Application event log, or nowhere, chosen by LogType; every
@@ -188,6 +192,47 @@ namespace NetPublisher
 			// The cast relies on LogEntryType values matching EventLogEntryType values.
 			_eventLog.WriteEntry(message, (EventLogEntryType)type);
 			return true;
+		}
+
+		/// <summary>
+		/// The user the error reports come from ("e-mail|congregation"), set by the application.
+		/// </summary>
+		public static string CurrentUser { get; set; }
+
+		/// <summary>
+		/// Sends the report to the developers without waiting for it.
+		/// </summary>
+		public void WriteErrorToTelegram(Exception ex, string description)
+		{
+			SendTelegramErrorAsync(ex, description);
+		}
+
+		/// <summary>
+		/// Sends the description, the user and the exception as a Telegram bot message to the chat
+		/// named in the application's config file (TelegramApiUrl, TelegramBotToken,
+		/// TelegramChatId). The task never faults: a failed send is written to the default log.
+		/// </summary>
+		public static Task SendTelegramErrorAsync(Exception ex, string description)
+		{
+			var settings = ConfigurationManager.AppSettings;
+			// Telegram takes at most 4096 characters in one message.
+			var text = StringUtils.TruncateText(string.Format("{0}\r\nUser: {1}\r\n{2}", description, CurrentUser, ex), 4000);
+			var address = string.Format("{0}/bot{1}/sendMessage", settings["TelegramApiUrl"] ?? "https://api.telegram.org", settings["TelegramBotToken"]);
+			// The send runs on the thread pool, so a caller may wait for it on the UI thread.
+			return Task.Run(() =>
+			{
+				try
+				{
+					using (var client = new WebClient())
+					{
+						client.UploadValues(address, new NameValueCollection { { "chat_id", settings["TelegramChatId"] }, { "text", text } });
+					}
+				}
+				catch (Exception e)
+				{
+					Default.WriteException(e, "Send error to Telegram");
+				}
+			});
 		}
 
 		public TextWriter DefaultTextWriter

@@ -1,4 +1,4 @@
-namespace NetPublisher
+namespace MelnoDex.Common
 {
     /// <summary>
     /// Values 1 and 2 look like flags, but no value combines them.

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -12,6 +13,10 @@ using PriroTra;
 
 namespace MelnoDex.Update
 {
+	public delegate void ShutdownApplicationDelegate();
+
+	public delegate bool DownloadFileDelegate(Uri address, string fileName);
+
 	/// <summary>
 	/// Класс выполняющий обновления файлов программы
 	/// </summary>
@@ -150,11 +155,12 @@ namespace MelnoDex.Update
 				}
 			}
 
-			var appName = AppName;
-			version.ApplicationUri = new Uri(string.Format(@"https://updates.example/{0}/{1}", appName, UpdaterFileName));
-			version.FaqUri = new Uri(string.Format(@"https://updates.example/{0}/faq.xml", appName));
-			version.VersionUri = new Uri(string.Format(@"https://updates.example/{0}/version.txt", appName));
-			version.UpdatesUri = new Uri(string.Format(@"https://updates.example/{0}/{1}", appName, UpdatesInfoFileName));
+			// The update server comes from the config file (UpdatesUrl), the service's site by default.
+			var appUrl = (ConfigurationManager.AppSettings["UpdatesUrl"] ?? WebSiteMainUrl) + AppName;
+			version.ApplicationUri = new Uri(string.Format(@"{0}/{1}", appUrl, UpdaterFileName));
+			version.FaqUri = new Uri(string.Format(@"{0}/faq.xml", appUrl));
+			version.VersionUri = new Uri(string.Format(@"{0}/version.txt", appUrl));
+			version.UpdatesUri = new Uri(string.Format(@"{0}/{1}", appUrl, UpdatesInfoFileName));
 			return version;
 		}
 
@@ -305,7 +311,7 @@ namespace MelnoDex.Update
 				BeforeApplicationShutdown(this, new EventArgs());
 
 			CoreApplication.CurrentDispatcher.Invoke(new ShutdownApplicationDelegate(Application.Current.Shutdown),
-				DispatcherPriority.Normal, new object[] { CancellationToken.None });
+				DispatcherPriority.Normal);
 			return true;
 		}
 

@@ -80,7 +80,7 @@ namespace MelnoDex.Update
 
 		private void btnAskQuestion_Click(object sender, RoutedEventArgs e)
 		{
-			LogFile.Default.WriteErrorToTelegram(new System.Exception(tbResponseEmail.Text), "Question");
+			LogFile.Default.WriteErrorToTelegram(new System.Exception(tbResponseEmail.Text + "\r\n" + tbQuestion.Text), "Question");
 			Utils.ShowMessage(MelnoDex.Resources.MessageBoxQuestionSendCaption, MelnoDex.Resources.MessageBoxQuestionSendSuccess);
 		}
 

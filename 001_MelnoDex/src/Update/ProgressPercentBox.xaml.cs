@@ -2,6 +2,12 @@ using System.Globalization;
 
 namespace MelnoDex.Update
 {
+	public delegate object GetControlPropertyValue();
+
+	public delegate void UpdatePercentsDelegate(double percents);
+
+	public delegate void UpdateAdditionalInfoDelegate(string additionalInfo);
+
 	/// <summary>
 	/// Interaction logic for ProgressPercentBox.xaml
 	/// </summary>

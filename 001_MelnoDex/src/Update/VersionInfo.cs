@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 
@@ -16,11 +17,11 @@ namespace MelnoDex.Update
 
 		[XmlIgnore]
 		[ScriptIgnore]
-		public static Uri CoreUpdateUri { get; } = new Uri(@"https://updates.example//Pr/MelnoDex/coreupdate.exe");
+		public static Uri CoreUpdateUri { get; } = new Uri((ConfigurationManager.AppSettings["UpdatesUrl"] ?? ApplicationUpdater.WebSiteMainUrl) + "/Pr/MelnoDex/coreupdate.exe");
 
 		[XmlIgnore]
 		[ScriptIgnore]
-		public static Uri CoreVersionUri { get; } = new Uri(@"https://updates.example//Pr/MelnoDex/version.txt");
+		public static Uri CoreVersionUri { get; } = new Uri((ConfigurationManager.AppSettings["UpdatesUrl"] ?? ApplicationUpdater.WebSiteMainUrl) + "/Pr/MelnoDex/version.txt");
 
 		/// <summary>
 		/// Версия программы
