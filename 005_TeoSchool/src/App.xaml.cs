@@ -17,7 +17,7 @@ public partial class App
     /// <param name="windowName">The window name of the window to find.</param>
     /// <returns>A handle to the window if found; otherwise, IntPtr.Zero.</returns>
     [DllImport("User32.dll")]
-    private static extern nint FindWindow(string className, string windowName);
+    private static extern IntPtr FindWindow(string className, string windowName);
 
     /// <summary>
     /// The Windows API function for bringing a window to the foreground.

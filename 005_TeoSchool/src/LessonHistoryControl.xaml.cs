@@ -48,7 +48,7 @@ public partial class LessonHistoryControl
                 (LessonNumber)history.SpeechNumber);
             lessonWindows.ShowDialog();
             ((BindingList<LessonHistory>)lwStudents.ItemsSource).ResetBindings();
-            ((EditStudentWindow)((Grid)Parent).Parent).LoadStudentInfo();
+            ((EditStudentWindow)Window.GetWindow(this)).LoadStudentInfo();
         }
     }
 

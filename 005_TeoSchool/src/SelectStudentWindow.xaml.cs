@@ -62,8 +62,10 @@ namespace TeoSchool {
 
 		private void ComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
 			string roomHierarchyValue = ((System.Windows.Controls.ComboBoxItem)cmbRooms.SelectedItem).Tag.ToString();
-			// The selected item's Tag must name a StudyRules member, or Enum.Parse throws.
-			RuleInfo.Rules = (StudyRules)Enum.Parse(typeof(StudyRules), roomHierarchyValue);
+			// The selected item's Tag must name a StudyRules member, or Enum.Parse throws. The room
+			// is added to the caller's rules, and the list shows that room.
+			RuleInfo.Rules |= (StudyRules)Enum.Parse(typeof(StudyRules), roomHierarchyValue);
+			studentListView.CurrentRoomNumber = cmbRooms.SelectedIndex;
 			studentListView.Init();
 		}
 

@@ -27,22 +27,22 @@ namespace TeoSchool.Code
 
         public void Deserialize( string serializedData )
         {
-            // Empty rows are dropped. Lists with no row left are not touched. int.Parse throws
+            // An empty or missing row leaves its list untouched. int.Parse throws
             // FormatException on any non-numeric id.
-            string[] rows = serializedData.Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries );
-            if ( rows.Length != 0 )
+            string[] rows = serializedData.Split(new[] {"\r\n"}, StringSplitOptions.None );
+            if ( rows[ 0 ].Length != 0 )
             {
                 meet.BrotherIds = MelnoDex.Utils.UpdateArrayNotZero( meet.BrotherIds, rows[ 0 ].Split( ',' ).Select( int.Parse ).ToArray(), true );
             }
-            if ( rows.Length > 1 )
+            if ( rows.Length > 1 && rows[ 1 ].Length != 0 )
             {
                 meet.Room1StudentIds = MelnoDex.Utils.UpdateArrayNotZero( meet.Room1StudentIds, rows[ 1 ].Split( ',' ).Select( int.Parse ).ToArray(), true );
             }
-            if ( rows.Length > 2 )
+            if ( rows.Length > 2 && rows[ 2 ].Length != 0 )
             {
                 meet.Room2StudentIds = MelnoDex.Utils.UpdateArrayNotZero( meet.Room2StudentIds, rows[ 2 ].Split( ',' ).Select( int.Parse ).ToArray(), true );
             }
-            if ( rows.Length > 3 )
+            if ( rows.Length > 3 && rows[ 3 ].Length != 0 )
             {
                 meet.Room3StudentIds = MelnoDex.Utils.UpdateArrayNotZero( meet.Room3StudentIds, rows[ 3 ].Split( ',' ).Select( int.Parse ).ToArray(), true );
             }

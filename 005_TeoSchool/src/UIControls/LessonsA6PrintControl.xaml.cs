@@ -87,8 +87,6 @@ namespace TeoSchool.UIControls
                     foreach (LessonMinistryPrint2018Control item in panelItems.Children)
                     {
                         // Only the current slip is visible, so each picture holds a single slip.
-                        // It is collapsed again afterwards, leaving all slips collapsed when the
-                        // loop ends.
                         item.Visibility = item == el
                             ? Visibility.Visible
                             : Visibility.Collapsed;
@@ -98,9 +96,11 @@ namespace TeoSchool.UIControls
                     // The image flag is passed only for the first slip, since i < 1 is true only
                     // when i is 0.
                     PrinterSettings.Instance.PrintAsPicture(this, description + ".jpg", i < 1 & printToImage);
-
-                    el.Visibility = Visibility.Collapsed;
                 }
+
+                // All slips are shown again for the paper print below.
+                foreach (UIElement item in panelItems.Children)
+                    item.Visibility = Visibility.Visible;
             }
             else
             {

@@ -211,8 +211,16 @@ namespace TeoSchool.Windows
                 return;
             foreach (var lessonInfo in studentLessonInfos)
             {
+                // The students were assigned on clones, so their rooms are handed back to the
+                // week that MainSettings holds.
+                var meet = MainSettings.FindMeetByDate(lessonInfo.WeekFrom);
+                var clone = lessonInfo.CurrentMeetInfo;
+                meet.Room1StudentIds = clone.Room1StudentIds;
+                meet.Room2StudentIds = clone.Room2StudentIds;
+                meet.Room3StudentIds = clone.Room3StudentIds;
+                meet.LastUpdateStudents = clone.LastUpdateStudents;
                 // Every recorded lesson is announced and queued for printing, filled or not.
-                lessonInfo.CurrentMeetInfo.RaiseUpdatePropertyEvent($"Student{(int)lessonInfo.LessonNumber}Room{(int)lessonInfo.RoomNumber + 1}");
+                meet.RaiseUpdatePropertyEvent($"Student{(int)lessonInfo.LessonNumber}Room{(int)lessonInfo.RoomNumber + 1}");
                 mainWindow.AddPrintQuote(lessonInfo);
             }
             DialogResult = true;

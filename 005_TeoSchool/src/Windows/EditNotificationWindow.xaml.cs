@@ -65,9 +65,10 @@ namespace TeoSchool.Windows
 
         private void ButtonRemove_Click(object sender, RoutedEventArgs e)
         {
-            // In WPF, setting DialogResult closes the dialog, so the caller gets false and no
-            // fields are written.
-            DialogResult = false;
+            // A closed dialog gives false for Cancel too, so removal is reported as an accepted
+            // empty message, which the callers drop. Setting DialogResult closes the dialog.
+            notificationInfo.Message = string.Empty;
+            DialogResult = true;
         }
     }
 }

@@ -181,7 +181,7 @@ namespace TeoSchool.Windows
             }
         }
 
-        public const string UpdaterUrl = "https://updates.example/teo-school/";
+        public static readonly string UpdaterUrl = (System.Configuration.ConfigurationManager.AppSettings["UpdatesUrl"] ?? "https://updates.example/") + "teo-school/";
 
         private void ButtonPrintMeet_Click(object sender, RoutedEventArgs e)
         {
@@ -462,7 +462,7 @@ namespace TeoSchool.Windows
             {
                 Window w = new SettingsWindow()
                 {
-                    SelectedTab = 4,
+                    SelectedTab = 3,
                     Owner = this
                 };
                 bool? b = w.ShowDialog();

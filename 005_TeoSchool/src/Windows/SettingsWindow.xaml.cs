@@ -12,7 +12,6 @@ using TeoSchool.Code.Entity;
 using TeoSchool.Code.Parser;
 using TeoSchool.Code.Sync;
 using TeoSchool.Code.Templates;
-using TeoSchool.Extensions;
 using TeoSchool.Properties;
 
 namespace TeoSchool.Windows

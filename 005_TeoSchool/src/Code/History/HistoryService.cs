@@ -3,6 +3,7 @@ using PriroTra;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
@@ -15,7 +16,7 @@ namespace TeoSchool.Code.History
 	{
 		private readonly WebClient webClient = new WebClient { Encoding = Encoding.UTF8 };
 
-		private string HistoryUrl => "https://api.example/api/history/";
+		public static string HistoryUrl { get; set; } = ConfigurationManager.AppSettings["HistoryApiUrl"] ?? "https://api.example/api/history/";
 
 		/// <summary>
 		/// Returns null if the download or the JSON parsing fails, after logging and showing an

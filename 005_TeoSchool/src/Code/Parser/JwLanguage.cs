@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
@@ -63,12 +64,12 @@ namespace TeoSchool.Code.Parser
 
         private string CreateUrlForWeek(System.DateTime weekFrom)
         {
-            return $"https://b.jw-cdn.org/apis/pub-media/GETPUBMEDIALINKS?issue={weekFrom:yyyyMM}&output=json&pub=mwb&fileformat=EPUB&alllangs=0&langwritten={Code}";
+            return $"{ConfigurationManager.AppSettings["JwMediaApiUrl"] ?? "https://b.jw-cdn.org/apis/pub-media/GETPUBMEDIALINKS"}?issue={weekFrom:yyyyMM}&output=json&pub=mwb&fileformat=EPUB&alllangs=0&langwritten={Code}";
         }
 
         private string CreateUrlForWeekFromSecondaryCdn(System.DateTime weekFrom)
         {
-            return $"https://apps.jw.org/GETPUBMEDIALINKS?issue={weekFrom:yyyyMM}&output=json&pub=mwb&fileformat=EPUB&alllangs=0&langwritten={Code}";
+            return $"{ConfigurationManager.AppSettings["JwAppsMediaApiUrl"] ?? "https://apps.jw.org/GETPUBMEDIALINKS"}?issue={weekFrom:yyyyMM}&output=json&pub=mwb&fileformat=EPUB&alllangs=0&langwritten={Code}";
         }
         
         /// <summary>

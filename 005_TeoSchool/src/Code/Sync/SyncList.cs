@@ -5,6 +5,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -37,7 +38,7 @@ namespace TeoSchool.Code.Sync
         public DateTime LastSync { get; set; } = MainSettings.Current.LastSync;
 
         private const int MaxConnectTries = 10;
-        public const string MainApiUrl = "https://school-sync.example/api/";
+        public static string MainApiUrl { get; set; } = ConfigurationManager.AppSettings["SyncApiUrl"] ?? "https://school-sync.example/api/";
     
         [JsonProperty("error")]
         public string Error { get; set; }
@@ -74,7 +75,7 @@ namespace TeoSchool.Code.Sync
 
             try
             {
-                Application.Current?.Dispatcher.Invoke(Windows.MainWindow.Current.DisableSyncButton);
+                Application.Current?.Dispatcher.Invoke(() => Windows.MainWindow.Current.DisableSyncButton());
             }
             catch (TaskCanceledException)
             {

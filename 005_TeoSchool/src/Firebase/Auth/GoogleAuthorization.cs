@@ -15,7 +15,7 @@ namespace TeoSchool.Firebase.Auth
             var config = new FirebaseAuthConfig
             {
                 ApiKey = "YOUR_FIREBASE_API_KEY",
-                AuthDomain = "auth-domain.example",
+                AuthDomain = RedirectDomain,
                 Providers = new FirebaseAuthProvider[]
                 {
                     new GoogleProvider().AddScopes("email"),

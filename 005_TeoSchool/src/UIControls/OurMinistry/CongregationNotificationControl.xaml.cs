@@ -70,8 +70,8 @@ namespace TeoSchool.UIControls.OurMinistry
 			panelNotifications.InvalidateVisual();
 		}
 		/// <summary>
-		/// Tag holds the bound notification. Clearing the message and confirming removes it, and a
-		/// false result also removes it. A null result changes nothing and skips the refresh.
+		/// Tag holds the bound notification. Clearing the message and confirming removes it, as does
+		/// "Удалить". Cancelling changes nothing and skips the refresh.
 		/// </summary>
 		private void TextBlock_MouseUp(object sender, MouseButtonEventArgs e)
 		{
@@ -83,10 +83,6 @@ namespace TeoSchool.UIControls.OurMinistry
 				{
 					CurrentMeetInfo.Notifications.Remove(notification);
 				}
-			}
-			else if (result == false)
-			{
-				CurrentMeetInfo.Notifications.Remove(notification);
 			}
 			else
 			{

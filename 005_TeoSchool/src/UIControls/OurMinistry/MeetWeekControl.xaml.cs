@@ -325,9 +325,9 @@ namespace TeoSchool.UIControls.OurMinistry
             Grid.SetColumnSpan(tbStudentName, 2);
             Grid.SetColumnSpan(tbRules, 2);
 
-            // Lesson 1 goes in row 13; lessons 2, 3 and 4 go in rows 18, 20 and 22 (16 + (n - 1) *
-            // 2). The row is fixed at 80 px so the three added blocks have room under the lesson.
-            int rowIndex = lessonNumber == 1 ? 13 : 16 + (lessonNumber - 1) * 2;
+            // Lesson n goes in the XAML row rowAfterLesson{n}. The row is fixed at 80 px so the
+            // three added blocks have room under the lesson.
+            int rowIndex = MainGrid.RowDefinitions.IndexOf(new[] { rowAfterLesson1, rowAfterLesson2, rowAfterLesson3, rowAfterLesson4 }[lessonNumber - 1]);
             MainGrid.RowDefinitions[rowIndex].Height = new GridLength(80, GridUnitType.Pixel);
             MainGrid.Children.Add(tblLesson);
             MainGrid.Children.Add(tbRules);
@@ -542,7 +542,7 @@ namespace TeoSchool.UIControls.OurMinistry
         
         private void OpenSettings(object sender, MouseButtonEventArgs e)
         {
-            (new SettingsWindow() { SelectedTab = 3, Owner = Application.Current.MainWindow }).ShowDialog();
+            (new SettingsWindow() { SelectedTab = 2, Owner = Application.Current.MainWindow }).ShowDialog();
             // Settings can change the start time and room count, so all meetings are rebuilt after
             // the dialog closes.
             this.Parent.FindParent<MainSchedule>()?.InitMeetings();

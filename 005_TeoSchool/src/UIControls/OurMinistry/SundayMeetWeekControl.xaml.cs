@@ -57,7 +57,7 @@ namespace TeoSchool.UIControls.OurMinistry
             {
                 // The notifications control and DataContext are given the same meet so that both
                 // show the same week.
-                congregationNotifications.CurrentMeetInfo = DataContext = value;
+                DataContext = congregationNotifications.CurrentMeetInfo = value;
             }
         }
 
@@ -313,7 +313,7 @@ namespace TeoSchool.UIControls.OurMinistry
                     // week gets the duplicate style.
                     if (Utils.IsPropertyExists(typeof(MeetInfo), propertyName + "Brother"))
                     {
-                        var brother = (Student)Utils.GetPropertyValue(typeof(MeetInfo), propertyName + "Brother");
+                        var brother = (Student)Utils.GetPropertyValue(CurrentMeetInfo, propertyName + "Brother");
                         field.Style = brother != null && duplicateBrotherIds.Contains(brother.Id) ? highlightStyle : usualStyle;
                     }
                 }
@@ -400,7 +400,7 @@ namespace TeoSchool.UIControls.OurMinistry
 
         private void OpenSettings(object sender, MouseButtonEventArgs e)
         {
-            new SettingsWindow { SelectedTab = 3, Owner = Application.Current.MainWindow }.ShowDialog();
+            new SettingsWindow { SelectedTab = 2, Owner = Application.Current.MainWindow }.ShowDialog();
 
             this.Parent.FindParent<MainSchedule>()?.InitMeetings();
         }

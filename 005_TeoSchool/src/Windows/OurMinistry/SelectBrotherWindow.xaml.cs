@@ -61,7 +61,7 @@ namespace TeoSchool.Windows.OurMinistry
 			// Resources.NewBrother, so that text doubles as the marker. The null row after it
 			// gives a blank button that selects nobody.
 			AddNewButton(new BrotherDisplayInfo
-				{ FullName = Resources.NewBrother });
+				{ FullName = Properties.Resources.NewBrother });
 			AddNewButton(null);
 		}
 
@@ -173,7 +173,7 @@ namespace TeoSchool.Windows.OurMinistry
 		private void Btn_Click(object sender, RoutedEventArgs e)
 		{
 			var brother = (BrotherDisplayInfo) ((Button) sender).Tag;
-			if (brother != null && brother.FullName == Resources.NewBrother)
+			if (brother != null && brother.FullName == Properties.Resources.NewBrother)
 			{
 				// The picker is told to skip students who already hold these rules, since those
 				// are already listed here.
