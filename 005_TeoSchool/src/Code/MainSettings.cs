@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using MelnoDex;
-using Newtonsoft.Json;
 using TeoSchool.Code.Entity;
 using TeoSchool.Code.Parser;
 using TeoSchool.Code.Sync;

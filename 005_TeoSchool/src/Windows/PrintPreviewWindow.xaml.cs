@@ -67,6 +67,7 @@ public partial class PrintPreviewWindow : UserPosWindow
         // The toggle starts from the saved setting before the control is built, so the control
         // reads the same value.
         buttonShowBigFont.IsChecked = MainSettings.Current.UseBigFont;
+        App.Styles.UseBigFont = MainSettings.Current.UseBigFont;
 
         printControl = CreatePrintControl(meetInfo, scheduleType);
         Grid.SetRow(printControl, 1);

@@ -2,7 +2,6 @@ namespace TeoSchool.Tests
 {
     using System;
     using System.IO;
-    using System.Linq;
     using System.Reflection;
     using System.Text;
     using global::MelnoDex;

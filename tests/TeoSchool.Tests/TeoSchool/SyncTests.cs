@@ -100,6 +100,9 @@ namespace TeoSchool.Tests
             TempData.Run(new Action<string, string>((url, mail) =>
             {
                 SignIn(url, mail);
+                var student = new Student(true) { FullName = "Иванов Иван", LastUpdate = DateTime.UtcNow };
+                MainSettings.Current.Students.Add(student.Id, student);
+                student.AddHistory(new DateTime(2024, 3, 4), RoomNumber.FirstRoom, LessonNumber.SkillsFirst);
                 var week = MainSettings.FindMeetByDate(new DateTime(2024, 3, 4));
                 week.Room1StudentIds = new[] { 0, 5, 6, 7 };
                 week.LastUpdateStudents = DateTime.UtcNow;

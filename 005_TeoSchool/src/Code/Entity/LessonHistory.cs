@@ -28,10 +28,17 @@ namespace TeoSchool.Code.Entity
         /// </summary>
         public int LessonNumber { get; set; }
 
+        private string partnerName;
+
         /// <summary>
-        /// The partner's name, as the versions before room ids stored it.
+        /// The partner's name: the week's partner, else the name the versions before room ids
+        /// stored.
         /// </summary>
-        public string PartnerName { get; set; }
+        public string PartnerName
+        {
+            get => Partner?.FullName ?? partnerName;
+            set => partnerName = value;
+        }
 
         public string Comments { get; set; }
         public bool? Done { get; set; }
