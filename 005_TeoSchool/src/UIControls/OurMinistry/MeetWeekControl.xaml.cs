@@ -228,10 +228,11 @@ namespace TeoSchool.UIControls.OurMinistry
 
         private void ShowHideChairmanInfo(bool show)
         {
-            // All after-lesson rows are collapsed on every call, even when info is shown.
-            rowAfterLesson4.Height = rowAfterLesson3.Height = rowAfterLesson2.Height = rowAfterLesson1.Height = new GridLength(0, GridUnitType.Pixel);
+            // Hiding collapses the after-lesson rows that hold the info; showing again keeps them, so
+            // a second Init does not hide the blocks added before.
             if (!show)
             {
+                rowAfterLesson4.Height = rowAfterLesson3.Height = rowAfterLesson2.Height = rowAfterLesson1.Height = new GridLength(0, GridUnitType.Pixel);
                 return;
             }
 
