@@ -71,6 +71,18 @@ namespace TeoSchool.Tests
         }
 
         [Fact]
+        public void StudentWaitingLongestComesFirstAndOneJustPickedLast()
+        {
+            // The auto-assign and the lesson dialog order students this way; a pick stamps LastUpdate.
+            var never = new Student { FullName = "Новый" };
+            var picked = new Student { FullName = "Выбран", LastUpdate = DateTime.UtcNow };
+            var lastMonth = new Student { FullName = "Месяц назад" };
+            lastMonth.LessonHistory.Add(new LessonHistory { WeekFrom = DateTime.Today.AddDays(-30) });
+
+            Assert.Equal(new[] { never, lastMonth, picked }, new[] { picked, lastMonth, never }.OrderBy(s => s.NoLessonDays));
+        }
+
+        [Fact]
         public void WeekAssignmentsAreCopiedAndPastedAsText()
         {
             var source = new MeetInfo { Room1StudentIds = new[] { 1, 2, 3, 4 }, Room2StudentIds = new[] { 7 } };

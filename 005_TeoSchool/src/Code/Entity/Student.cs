@@ -58,14 +58,14 @@ namespace TeoSchool.Code.Entity
         public bool HasChanges => LastUpdate > MainSettings.Current.LastSync;
 
         /// <summary>
-        /// Days from today back to the last lesson, as a negative number, so that the student
-        /// who waits longest sorts first; one who never had a lesson sorts before everybody.
+        /// Days from today back to the last lesson or the last pick (LastUpdate, stamped when the
+        /// student is assigned), as a negative number, so that the student who waits longest
+        /// sorts first and one just picked goes behind the others.
         /// </summary>
         [XmlIgnore]
         [JsonIgnore]
-        public int NoLessonDays => LessonHistory.Count == 0
-            ? int.MinValue
-            : (LessonHistory.Max(h => h.WeekFrom.Date) - DateTime.Today).Days;
+        public int NoLessonDays =>
+            (LessonHistory.Select(h => h.WeekFrom.Date).Concat(new[] { LastUpdate.Date }).Max() - DateTime.Today).Days;
 
         /// <summary>
         /// Takes the Id after the largest one in the settings.

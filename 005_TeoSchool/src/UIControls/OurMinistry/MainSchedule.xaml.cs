@@ -26,8 +26,7 @@ namespace TeoSchool.UIControls.OurMinistry
         public MainSchedule()
         {
             // Setting the selection in InitMonthCalendar can already run InitMeetings through
-            // SelectionChanged. The second call is harmless because AddWorkDayMeets skips weeks
-            // that already have a control.
+            // SelectionChanged. The second call only builds the same weeks again.
             InitializeComponent();
             InitMonthCalendar();
             InitMeetings();
@@ -48,11 +47,12 @@ namespace TeoSchool.UIControls.OurMinistry
         }
 
         /// <summary>
-        /// Existing controls for weeks still in range are kept, so a refresh only adds missing
-        /// weeks. Callers switching between workday and weekend controls must clear Meetings first.
+        /// The shown weeks are built anew on every call, so data downloaded, synced or assigned
+        /// elsewhere since the last call is shown.
         /// </summary>
         public void InitMeetings()
         {
+            Meetings.Children.Clear();
             CurrWeek.Content = MeetInfo.CurrentMeet.DisplayWeekFrom;
             // The jump-to-current-week button is hidden when the current week is already selected.
             CurrWeek.Visibility = CurrentMeet == MeetInfo.CurrentMeet ? Visibility.Collapsed : Visibility.Visible;

@@ -39,6 +39,7 @@ public partial class EditMinistryLessonWindow : UserPosWindow
 		InitializeComponent();
 
 		partnerListView.CheckWeek = currentMeet.WeekFrom;
+		partnerListView.CurrentRoomNumber = (int)currentRoom;
 
 		cmbStudents.ItemsSource = MainSettings.AllCurrentStudents
 			.Where(s => !s.Deleted)
@@ -131,6 +132,8 @@ public partial class EditMinistryLessonWindow : UserPosWindow
 		}
 
 		LoadStudentInfo();
+		// The rules last chosen for this lesson come back from the current template.
+		lessonRules.Rules = MainSettings.CurrentTemplate.GetLessonRules(lessonNumber);
 		LessonCheckChanged();
 		InitPartners();
 	}
