@@ -14,10 +14,7 @@ namespace TeoSchool.Tests
 
         public StubServer()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            Port = FreePort();
             DataDir = TempDir();
             process = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(RepoRoot, "stubs", "stub_server.py")}\" --port {Port} --data \"{DataDir}\"")
             {
@@ -47,11 +44,34 @@ namespace TeoSchool.Tests
             }
         }
 
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public static string TempDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "teo-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>
+        /// An AppDomain over the test folder whose config file holds these appSettings, given as
+        /// key, value, key, value...; the code reads its addresses from there.
+        /// </summary>
+        public static AppDomain DomainWithSettings(string name, params string[] keysAndValues)
+        {
+            var config = Path.Combine(TempDir(), "app.config");
+            var settings = new System.Text.StringBuilder();
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+                settings.Append($"<add key=\"{keysAndValues[i]}\" value=\"{keysAndValues[i + 1]}\" />");
+            File.WriteAllText(config, $"<configuration><appSettings>{settings}</appSettings></configuration>");
+            return AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
         }
 
         public void Dispose()

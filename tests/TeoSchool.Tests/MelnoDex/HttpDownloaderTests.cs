@@ -5,7 +5,6 @@ namespace TeoSchool.Tests.MelnoDex
     using System.Diagnostics;
     using System.IO;
     using System.Linq;
-    using System.Net;
     using System.Net.Sockets;
     using System.Threading;
     using global::MelnoDex.Update;
@@ -26,10 +25,7 @@ namespace TeoSchool.Tests.MelnoDex
         {
             Directory.CreateDirectory(Path.Combine(root, "teo-school"));
             File.WriteAllBytes(Path.Combine(root, "teo-school", "update.exe"), update);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            port = StubServer.FreePort();
             process = Process.Start(new ProcessStartInfo("python3", $"-m http.server {port} --bind 127.0.0.1 --directory \"{root}\"")
             {
                 UseShellExecute = false,

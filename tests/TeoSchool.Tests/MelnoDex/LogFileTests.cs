@@ -53,13 +53,8 @@ namespace TeoSchool.Tests.MelnoDex
         [InlineData("missing/", false)]
         public void SendTelegramErrorAsyncSendsTheReportWithCurrentUserOrLogsTheFailure(string path, bool delivered)
         {
-            var dir = StubServer.TempDir();
-            var config = Path.Combine(dir, "app.config");
-            File.WriteAllText(config, "<configuration><appSettings>" +
-                $"<add key=\"TelegramApiUrl\" value=\"{server.Url}{path}\" /><add key=\"TelegramBotToken\" value=\"123:ABC\" />" +
-                "<add key=\"TelegramChatId\" value=\"-100500\" /></appSettings></configuration>");
-            var domain = AppDomain.CreateDomain("telegram", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-            var log = Path.Combine(dir, "application.log");
+            var domain = StubServer.DomainWithSettings("telegram", "TelegramApiUrl", server.Url + path, "TelegramBotToken", "123:ABC", "TelegramChatId", "-100500");
+            var log = Path.Combine(StubServer.TempDir(), "application.log");
             domain.SetData("log", log);
             try
             {

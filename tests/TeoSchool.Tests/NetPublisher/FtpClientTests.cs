@@ -77,7 +77,7 @@ namespace TeoSchool.Tests.NetPublisher
         {
             using (var client = Client("wrong"))
                 Assert.Contains("530", Assert.Throws<FtpClient.FtpException>(() => client.Login()).Message);
-            using (var client = new FtpClient("127.0.0.1", FtpServerFixture.User, FtpServerFixture.Password) { Port = FtpServerFixture.FreePort() })
+            using (var client = new FtpClient("127.0.0.1", FtpServerFixture.User, FtpServerFixture.Password) { Port = StubServer.FreePort() })
                 Assert.ThrowsAny<SocketException>(() => client.Login());
         }
     }

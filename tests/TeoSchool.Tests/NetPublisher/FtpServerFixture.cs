@@ -3,7 +3,6 @@ namespace TeoSchool.Tests.NetPublisher
     using System;
     using System.Diagnostics;
     using System.IO;
-    using System.Net;
     using System.Net.Sockets;
     using System.Threading;
 
@@ -16,7 +15,7 @@ namespace TeoSchool.Tests.NetPublisher
 
         public FtpServerFixture()
         {
-            Port = FreePort();
+            Port = StubServer.FreePort();
             Root = StubServer.TempDir();
             process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i 127.0.0.1 -p {Port} -w -d \"{Root}\" -u {User} -P {Password}")
             {
@@ -46,15 +45,6 @@ namespace TeoSchool.Tests.NetPublisher
         public int Port { get; }
 
         public string Root { get; }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         public void Dispose()
         {

@@ -40,10 +40,8 @@ namespace TeoSchool.Tests.Worksheets
                 ("OEBPS/toc.xhtml", ExtractorPages.Page2024("13-19 травня", uk)));
             ExtractorPages.WriteEpub(Path.Combine(stub.DataDir, "mwb_K_202409.epub"), ("OEBPS/5.xhtml", ExtractorPages.Page2024("2-8 вересня", uk)));
 
-            var config = Path.Combine(StubServer.TempDir(), "app.config");
-            File.WriteAllText(config, $"<configuration><appSettings><add key=\"JwMediaApiUrl\" value=\"{stub.Url}apis/pub-media/GETPUBMEDIALINKS\" />" +
-                $"<add key=\"JwAppsMediaApiUrl\" value=\"{stub.Url}GETPUBMEDIALINKS\" /><add key=\"TelegramApiUrl\" value=\"{stub.Url.TrimEnd('/')}\" /></appSettings></configuration>");
-            var domain = AppDomain.CreateDomain("download", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            var domain = StubServer.DomainWithSettings("download", "JwMediaApiUrl", stub.Url + "apis/pub-media/GETPUBMEDIALINKS",
+                "JwAppsMediaApiUrl", stub.Url + "GETPUBMEDIALINKS", "TelegramApiUrl", stub.Url.TrimEnd('/'));
             MeetInfo[] meets;
             try
             {
