@@ -50,6 +50,11 @@ namespace MelnoDex.Update
 		/// </summary>
 		public const string WebSiteMainUrl = @"https://updates.example/";
 
+		/// <summary>
+		/// The update server from the config file (UpdatesUrl), the service's site by default.
+		/// </summary>
+		public static readonly string UpdatesUrl = ConfigurationManager.AppSettings["UpdatesUrl"] ?? WebSiteMainUrl;
+
 		#endregion
 
 		public ApplicationUpdater()
@@ -155,8 +160,7 @@ namespace MelnoDex.Update
 				}
 			}
 
-			// The update server comes from the config file (UpdatesUrl), the service's site by default.
-			var appUrl = (ConfigurationManager.AppSettings["UpdatesUrl"] ?? WebSiteMainUrl) + AppName;
+			var appUrl = UpdatesUrl + AppName;
 			version.ApplicationUri = new Uri(string.Format(@"{0}/{1}", appUrl, UpdaterFileName));
 			version.FaqUri = new Uri(string.Format(@"{0}/faq.xml", appUrl));
 			version.VersionUri = new Uri(string.Format(@"{0}/version.txt", appUrl));

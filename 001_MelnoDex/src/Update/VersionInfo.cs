@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 
@@ -17,11 +16,11 @@ namespace MelnoDex.Update
 
 		[XmlIgnore]
 		[ScriptIgnore]
-		public static Uri CoreUpdateUri { get; } = new Uri((ConfigurationManager.AppSettings["UpdatesUrl"] ?? ApplicationUpdater.WebSiteMainUrl) + "/Pr/MelnoDex/coreupdate.exe");
+		public static Uri CoreUpdateUri { get; } = new Uri(ApplicationUpdater.UpdatesUrl + "/Pr/MelnoDex/coreupdate.exe");
 
 		[XmlIgnore]
 		[ScriptIgnore]
-		public static Uri CoreVersionUri { get; } = new Uri((ConfigurationManager.AppSettings["UpdatesUrl"] ?? ApplicationUpdater.WebSiteMainUrl) + "/Pr/MelnoDex/version.txt");
+		public static Uri CoreVersionUri { get; } = new Uri(ApplicationUpdater.UpdatesUrl + "/Pr/MelnoDex/version.txt");
 
 		/// <summary>
 		/// Версия программы

@@ -181,7 +181,7 @@ namespace TeoSchool.Windows
             }
         }
 
-        public static readonly string UpdaterUrl = (System.Configuration.ConfigurationManager.AppSettings["UpdatesUrl"] ?? "https://updates.example/") + "teo-school/";
+        public static readonly string UpdaterUrl = MelnoDex.Update.ApplicationUpdater.UpdatesUrl + "teo-school/";
 
         private void ButtonPrintMeet_Click(object sender, RoutedEventArgs e)
         {
